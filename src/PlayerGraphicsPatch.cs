@@ -53,12 +53,11 @@ namespace ThiccMasterPlugin
     public static class PlayerGraphics_TailSpeckles_DrawSprites
     {
       /// <summary>
-      /// Setting __runOriginal to false replaces the stock speckle drawing, so this prefix must
-      /// position, scale, colour and rotate every speckle and the spear sprite itself.
+      /// Returning false replaces the stock speckle drawing, so this prefix must position, scale,
+      /// colour and rotate every speckle and the spear sprite itself.
       /// </summary>
-      static void Prefix(RoomCamera.SpriteLeaser sLeaser, float timeStacker, Vector2 camPos, PlayerGraphics.TailSpeckles __instance, ref bool __runOriginal)
+      static bool Prefix(RoomCamera.SpriteLeaser sLeaser, float timeStacker, Vector2 camPos, PlayerGraphics.TailSpeckles __instance)
       {
-        __runOriginal = false;
         for (int i = 0; i < __instance.rows; i++)
         {
           // Row fraction from 0 to 1; s then maps it to 0.4 to 0.95. With a single row this
@@ -159,6 +158,7 @@ namespace ThiccMasterPlugin
             }
           }
         }
+        return false;
       }
 
       /// <summary>

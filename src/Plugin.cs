@@ -17,7 +17,7 @@ public class Plugin : BaseUnityPlugin
         // Kept static so patch classes can write to the plugin's log.
         Log = Logger;
         // Applies every [HarmonyPatch] class in this assembly once at startup.
-        Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly());
+        new Harmony(PluginInfo.PLUGIN_GUID).PatchAll(Assembly.GetExecutingAssembly());
         Logger.LogInfo($"Plugin {PluginInfo.PLUGIN_GUID} is loaded!");
     }
 }
