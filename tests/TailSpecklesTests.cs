@@ -44,7 +44,7 @@ namespace ThiccMasterPlugin.Tests
     public void RowsLieAcrossAHangingTailWithinItsRadiusAndTurnedAlongIt()
     {
       FSprite[] sprites = Draw(new Vector2(0f, -7f), 0f);
-      foreach (IEnumerable<FSprite> row in sprites.Take(21).Select((s, i) => (s, i)).GroupBy(p => p.i / 3, p => p.s))
+      foreach (FSprite[] row in sprites.Take(21).Chunk(3))
       {
         Assert.Single(row.Select(s => s.y).Distinct());
         Assert.True(row.Select(s => s.x).Distinct().Count() > 1);
