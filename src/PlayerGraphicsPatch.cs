@@ -181,7 +181,7 @@ namespace ThiccMasterPlugin
         }
         Vector2 a = Vector2.Lerp(pg.tail[num2].lastPos, pg.tail[num2].pos, timeStacker);
         float stretchedRad = pg.tail[num2].StretchedRad;
-        Vector2 a2 = Vector2.Lerp(pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 5)].lastPos, pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 4)].pos, timeStacker);
+        Vector2 a2 = Vector2.Lerp(pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 4)].lastPos, pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 4)].pos, timeStacker);
         Vector2 b = Vector2.Lerp(pg.tail[num3].lastPos, pg.tail[num3].pos, timeStacker);
         float stretchedRad2 = pg.tail[num3].StretchedRad;
         // Blend factor across the span. For s = 0.5, 6*0.5-3 = 0 sits below num2+1 = 1, so num4

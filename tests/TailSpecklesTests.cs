@@ -27,14 +27,14 @@ namespace ThiccMasterPlugin.Tests
     /// <summary>
     /// Draws the speckles of that tail once through the patched DrawSprites.
     /// </summary>
-    static FSprite[] Draw(PlayerGraphics.TailSpeckles speckles)
+    static FSprite[] Draw(PlayerGraphics.TailSpeckles speckles, float timeStacker = 1f)
     {
       RoomCamera.SpriteLeaser sLeaser = new RoomCamera.SpriteLeaser { sprites = new FSprite[speckles.rows * speckles.lines + 1] };
       for (int i = 0; i < sLeaser.sprites.Length; i++)
       {
         sLeaser.sprites[i] = new FSprite();
       }
-      speckles.DrawSprites(sLeaser, null, 1f, new Vector2(0f, 0f));
+      speckles.DrawSprites(sLeaser, null, timeStacker, new Vector2(0f, 0f));
       return sLeaser.sprites;
     }
 
@@ -51,6 +51,14 @@ namespace ThiccMasterPlugin.Tests
         Assert.All(row, s => Assert.InRange(s.x, -10.5f, 10.5f));
         Assert.All(row, s => Assert.Equal(180f, s.rotation, 3));
       }
+
+      // Between frames a tail moving sideways still turns every row along it.
+      PlayerGraphics graphics = Tail(new Vector2(0f, -7f));
+      foreach (TailSegment segment in graphics.tail)
+      {
+        segment.lastPos = segment.pos + new Vector2(7f, 0f);
+      }
+      Assert.All(Draw(new PlayerGraphics.TailSpeckles(graphics, 0), 0.5f).Take(21), s => Assert.Equal(180f, s.rotation, 3));
     }
 
     [Fact]
