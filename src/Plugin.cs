@@ -1,8 +1,6 @@
 using BepInEx;
 using HarmonyLib;
 using System.Reflection;
-using UnityEngine;
-using ThiccMasterPlugin;
 using BepInEx.Logging;
 
 namespace ThiccMasterPlugin;
