@@ -62,20 +62,20 @@ namespace ThiccMasterPlugin
         {
           // Row fraction from 0 to 1; s then maps it to 0.4 to 0.95. With a single row this
           // divides zero by zero.
-          float num = Mathf.InverseLerp(0f, (float)(__instance.rows - 1), (float)i);
+          float num = Mathf.InverseLerp(0f, __instance.rows - 1, i);
           float s = Mathf.Lerp(0.4f, 0.95f, Mathf.Pow(num, 0.8f));
           PlayerGraphics.PlayerSpineData playerSpineData = SpinePosition(s, timeStacker, __instance.pGraphics);
           Player player = __instance.pGraphics.owner as Player;
           Color color = player.SlugCatClass == MoreSlugcatsEnums.SlugcatStatsName.Slugpup ? player.ShortCutColor() : PlayerGraphics.SlugcatColor(__instance.pGraphics.CharacterForColor);
           float num2 = 0.8f * Mathf.Pow(num, 0.5f);
           float num3 = (0.8f - num2) * __instance.spearProg;
-          Color a = Color.Lerp(color, Color.Lerp(new Color(1f, 1f, 1f), color, 0.3f), 0.2f + num2 + num3);
+          Color a = Color.Lerp(color, Color.Lerp(Color.white, color, 0.3f), 0.2f + num2 + num3);
           for (int j = 0; j < __instance.lines; j++)
           {
             // Odd and even rows are offset by half a line so speckles stagger, and values pushed
             // past the edge wrap back into -1 to 1.
-            float num4 = (float)j + ((i % 2 == 0) ? 0.5f : 0f);
-            num4 /= (float)__instance.lines - 1f;
+            float num4 = j + ((i % 2 == 0) ? 0.5f : 0f);
+            num4 /= __instance.lines - 1f;
             num4 = -1f + 2f * num4;
             if (num4 < -1f)
             {
@@ -151,10 +151,9 @@ namespace ThiccMasterPlugin
                 a2.y *= -1f;
                 a2.x *= -1f;
               }
-              float rotation = Custom.VecToDeg(a2);
-              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].rotation = rotation;
+              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].rotation = Custom.VecToDeg(a2);
               sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].scaleY = -__instance.spearProg * 0.5f;
-              (sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows] as FFacetElementNode).element = Futile.atlasManager.GetElementWithName("BioSpear" + (__instance.spearType % 3 + 1).ToString());
+              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].element = Futile.atlasManager.GetElementWithName("BioSpear" + (__instance.spearType % 3 + 1).ToString());
             }
           }
         }
@@ -186,7 +185,7 @@ namespace ThiccMasterPlugin
         float stretchedRad2 = pg.tail[num3].StretchedRad;
         // Blend factor across the span. For s = 0.5, 6*0.5-3 = 0 sits below num2+1 = 1, so num4
         // clamps to 0 and the speckle takes segment 0's position and radius.
-        float num4 = Mathf.InverseLerp((float)(num2 + 1), (float)(num3 + 1), num * pg.tail.Length - 3f);
+        float num4 = Mathf.InverseLerp(num2 + 1, num3 + 1, num * pg.tail.Length - 3f);
         Vector2 normalized = Vector2.Lerp(b - a, a2 - b, num4).normalized;
         // A zero direction would give a zero perpendicular and collapse every speckle in the row
         // onto one point, so the direction falls back to segment 2 minus segment 1.
