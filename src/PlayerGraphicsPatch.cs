@@ -62,39 +62,39 @@ namespace ThiccMasterPlugin
         {
           // Row fraction from 0 to 1; s then maps it to 0.4 to 0.95. With a single row this
           // divides zero by zero.
-          float num = Mathf.InverseLerp(0f, __instance.rows - 1, i);
-          float s = Mathf.Lerp(0.4f, 0.95f, Mathf.Pow(num, 0.8f));
+          float rowFraction = Mathf.InverseLerp(0f, __instance.rows - 1, i);
+          float s = Mathf.Lerp(0.4f, 0.95f, Mathf.Pow(rowFraction, 0.8f));
           PlayerGraphics.PlayerSpineData playerSpineData = SpinePosition(s, timeStacker, __instance.pGraphics);
           Player player = __instance.pGraphics.owner as Player;
-          Color color = player.SlugCatClass == MoreSlugcatsEnums.SlugcatStatsName.Slugpup ? player.ShortCutColor() : PlayerGraphics.SlugcatColor(__instance.pGraphics.CharacterForColor);
-          float num2 = 0.8f * Mathf.Pow(num, 0.5f);
-          float num3 = (0.8f - num2) * __instance.spearProg;
-          Color a = Color.Lerp(color, Color.Lerp(Color.white, color, 0.3f), 0.2f + num2 + num3);
+          Color bodyColor = player.SlugCatClass == MoreSlugcatsEnums.SlugcatStatsName.Slugpup ? player.ShortCutColor() : PlayerGraphics.SlugcatColor(__instance.pGraphics.CharacterForColor);
+          float rowPaleness = 0.8f * Mathf.Pow(rowFraction, 0.5f);
+          float spearPaleness = (0.8f - rowPaleness) * __instance.spearProg;
+          Color speckleColor = Color.Lerp(bodyColor, Color.Lerp(Color.white, bodyColor, 0.3f), 0.2f + rowPaleness + spearPaleness);
           for (int j = 0; j < __instance.lines; j++)
           {
             // Odd and even rows are offset by half a line so speckles stagger, and values pushed
             // past the edge wrap back into -1 to 1.
-            float num4 = j + ((i % 2 == 0) ? 0.5f : 0f);
-            num4 /= __instance.lines - 1f;
-            num4 = -1f + 2f * num4;
-            if (num4 < -1f)
+            float across = j + ((i % 2 == 0) ? 0.5f : 0f);
+            across /= __instance.lines - 1f;
+            across = -1f + 2f * across;
+            if (across < -1f)
             {
-              num4 += 2f;
+              across += 2f;
             }
-            else if (num4 > 1f)
+            else if (across > 1f)
             {
-              num4 -= 2f;
+              across -= 2f;
             }
-            num4 = Mathf.Sign(num4) * Mathf.Pow(Mathf.Abs(num4), 0.8f);
-            Vector2 vector = playerSpineData.pos + playerSpineData.perp * (playerSpineData.rad + 0.5f) * num4;
+            across = Mathf.Sign(across) * Mathf.Pow(Mathf.Abs(across), 0.8f);
+            Vector2 speckPos = playerSpineData.pos + playerSpineData.perp * (playerSpineData.rad + 0.5f) * across;
             // Speckle sprites are stored row by row starting at startSprite; the spear marker is
             // the one sprite right after all rows*lines speckles.
-            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].x = vector.x - camPos.x;
-            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].y = vector.y - camPos.y;
+            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].x = speckPos.x - camPos.x;
+            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].y = speckPos.y - camPos.y;
             // This placeholder red is always replaced by one of the colour branches below.
             sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].color = new Color(1, 0, 0);
             sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].rotation = Custom.VecToDeg(playerSpineData.dir);
-            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].scaleX = Custom.LerpMap(Mathf.Abs(num4), 0.4f, 1f, 1f, 0f);
+            sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].scaleX = Custom.LerpMap(Mathf.Abs(across), 0.4f, 1f, 1f, 0f);
             sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].scaleY = 1f;
             if (__instance.spearProg > 0f)
             {
@@ -125,12 +125,12 @@ namespace ThiccMasterPlugin
             }
             else
             {
-              sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].color = a;
+              sLeaser.sprites[__instance.startSprite + i * __instance.lines + j].color = speckleColor;
             }
             if (i == __instance.spearRow && j == __instance.spearLine)
             {
-              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].x = vector.x - camPos.x;
-              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].y = vector.y - camPos.y;
+              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].x = speckPos.x - camPos.x;
+              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].y = speckPos.y - camPos.y;
               if (ModManager.CoopAvailable && player.IsJollyPlayer)
               {
                 sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].color = PlayerGraphics.JollyColor(player.playerState.playerNumber, 2);
@@ -143,15 +143,15 @@ namespace ThiccMasterPlugin
               {
                 sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].color = Color.white;
               }
-              Vector2 a2 = Custom.PerpendicularVector(playerSpineData.dir);
+              Vector2 markerDir = Custom.PerpendicularVector(playerSpineData.dir);
               // Flips the marker when its perpendicular points too far upward, keeping it pointing
               // downward.
-              if (a2.normalized.y > 0.35f)
+              if (markerDir.normalized.y > 0.35f)
               {
-                a2.y *= -1f;
-                a2.x *= -1f;
+                markerDir.y *= -1f;
+                markerDir.x *= -1f;
               }
-              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].rotation = Custom.VecToDeg(a2);
+              sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].rotation = Custom.VecToDeg(markerDir);
               sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].scaleY = -__instance.spearProg * 0.5f;
               sLeaser.sprites[__instance.startSprite + __instance.lines * __instance.rows].element = Futile.atlasManager.GetElementWithName("BioSpear" + (__instance.spearType % 3 + 1).ToString());
             }
@@ -167,39 +167,40 @@ namespace ThiccMasterPlugin
       /// </summary>
       public static PlayerGraphics.PlayerSpineData SpinePosition(float s, float timeStacker, PlayerGraphics pg)
       {
-        float num = Mathf.InverseLerp(0f, 1f, s);
-        // With six segments, s from 0.4 to 0.95 gives 6*s-4 between -1.6 and 1.7, so num2 is
-        // clamped at 0 and reaches at most 1.
-        int num2 = Mathf.FloorToInt(num * pg.tail.Length - 4f);
-        // Both speckle endpoints sit in the first three segments: num3 is 2 for six segments, so
-        // the sampled stretch runs from segment 0 or 1 to segment 2.
-        int num3 = pg.tail.Length - 4;
-        if (num2 < 0)
+        float clampedS = Mathf.InverseLerp(0f, 1f, s);
+        // With six segments, s from 0.4 to 0.95 gives 6*s-4 between -1.6 and 1.7, so nearIndex
+        // is clamped at 0 and reaches at most 1.
+        int nearIndex = Mathf.FloorToInt(clampedS * pg.tail.Length - 4f);
+        // Both speckle endpoints sit in the first three segments: farIndex is 2 for six segments,
+        // so the sampled stretch runs from segment 0 or 1 to segment 2.
+        int farIndex = pg.tail.Length - 4;
+        if (nearIndex < 0)
         {
-          num2 = 0;
+          nearIndex = 0;
         }
-        Vector2 a = Vector2.Lerp(pg.tail[num2].lastPos, pg.tail[num2].pos, timeStacker);
-        float stretchedRad = pg.tail[num2].StretchedRad;
-        Vector2 a2 = Vector2.Lerp(pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 4)].lastPos, pg.tail[System.Math.Min(num3 + 1, pg.tail.Length - 4)].pos, timeStacker);
-        Vector2 b = Vector2.Lerp(pg.tail[num3].lastPos, pg.tail[num3].pos, timeStacker);
-        float stretchedRad2 = pg.tail[num3].StretchedRad;
-        // Blend factor across the span. For s = 0.5, 6*0.5-3 = 0 sits below num2+1 = 1, so num4
-        // clamps to 0 and the speckle takes segment 0's position and radius.
-        float num4 = Mathf.InverseLerp(num2 + 1, num3 + 1, num * pg.tail.Length - 3f);
-        Vector2 normalized = Vector2.Lerp(b - a, a2 - b, num4).normalized;
+        Vector2 nearPos = Vector2.Lerp(pg.tail[nearIndex].lastPos, pg.tail[nearIndex].pos, timeStacker);
+        float nearRad = pg.tail[nearIndex].StretchedRad;
+        Vector2 beyondPos = Vector2.Lerp(pg.tail[System.Math.Min(farIndex + 1, pg.tail.Length - 4)].lastPos, pg.tail[System.Math.Min(farIndex + 1, pg.tail.Length - 4)].pos, timeStacker);
+        Vector2 farPos = Vector2.Lerp(pg.tail[farIndex].lastPos, pg.tail[farIndex].pos, timeStacker);
+        float farRad = pg.tail[farIndex].StretchedRad;
+        // Blend factor across the span. For s = 0.5, 6*0.5-3 = 0 sits below nearIndex+1 = 1, so
+        // blend clamps to 0 and the speckle takes segment 0's position and radius.
+        float blend = Mathf.InverseLerp(nearIndex + 1, farIndex + 1, clampedS * pg.tail.Length - 3f);
+        Vector2 dir = Vector2.Lerp(farPos - nearPos, beyondPos - farPos, blend).normalized;
         // A zero direction would give a zero perpendicular and collapse every speckle in the row
         // onto one point, so the direction falls back to segment 2 minus segment 1.
-        if (normalized.x == 0f && normalized.y == 0f)
+        if (dir.x == 0f && dir.y == 0f)
         {
-          normalized = (pg.tail[pg.tail.Length - 4].pos - pg.tail[pg.tail.Length - 5].pos).normalized;
+          dir = (pg.tail[pg.tail.Length - 4].pos - pg.tail[pg.tail.Length - 5].pos).normalized;
         }
-        Vector2 normalized2 = Custom.PerpendicularVector(normalized);
-        float t = Mathf.Lerp(stretchedRad, stretchedRad2, num4);
-        float num5 = 0f;
-        // num5 is always 0 here, so this line yields 0 and a3 equals the blended spine position.
-        num5 = Mathf.Pow(Mathf.Abs(num5), Mathf.Lerp(1.2f, 0.3f, Mathf.Pow(s, 0.5f))) * Mathf.Sign(num5);
-        Vector2 a3 = Vector2.Lerp(a, b, num4) + normalized2 * num5 * t;
-        return new PlayerGraphics.PlayerSpineData(s, Vector2.Lerp(a, b, num4), a3, normalized, normalized2, num5, t);
+        Vector2 perp = Custom.PerpendicularVector(dir);
+        float rad = Mathf.Lerp(nearRad, farRad, blend);
+        float depthRotation = 0f;
+        // depthRotation is always 0 here, so this line yields 0 and outerPos equals the blended
+        // spine position.
+        depthRotation = Mathf.Pow(Mathf.Abs(depthRotation), Mathf.Lerp(1.2f, 0.3f, Mathf.Pow(s, 0.5f))) * Mathf.Sign(depthRotation);
+        Vector2 outerPos = Vector2.Lerp(nearPos, farPos, blend) + perp * depthRotation * rad;
+        return new PlayerGraphics.PlayerSpineData(s, Vector2.Lerp(nearPos, farPos, blend), outerPos, dir, perp, depthRotation, rad);
       }
     }
   }
